@@ -3,10 +3,8 @@ namespace Logix5000.DataLog.ViewModel
     using System;
     using System.Globalization;
 
-    using Logix5000.DataLog.ViewModel.Commands;
     using Logix5000.DataLog.ViewModel.Model;
 
-    using Fenlevio.LogixProject;
 
     public abstract class ConfigPageViewModel : DataLogViewModel, IConfigPageViewModel
     {
@@ -220,7 +218,7 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         private void AddDependencies()
         {
-            // Passing true registers the refresh for value changes only.
+            // The flags left out are on, so the refresh runs on value, validation and dirty changes.
             this.AddActionDependency(this.RefreshIsEditable, this.dataLogModel, () => this.dataLogModel.CanUserModify, true);
             this.AddActionDependency(this.RefreshIsEditable, this.dataLogModel, () => this.dataLogModel.IsEnabled, true);
             this.AddActionDependency(this.RefreshIsEditable, this.projectModel, () => this.projectModel.IsOnline, true);

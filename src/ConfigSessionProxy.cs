@@ -4,6 +4,8 @@ namespace Logix5000.DataLog.ViewModel
 
     using Logix5000.DataLog.ViewModel.Model;
 
+    using Logix5000DataLogInterop;
+
     /// <summary>
     /// Represents a set of changes to apply to a model.
     /// </summary>
@@ -46,6 +48,14 @@ namespace Logix5000.DataLog.ViewModel
                 // and value.
                 this.Instrumentor.Send(changeObj);
             }
+        }
+
+        /// <summary>
+        /// Ends the session's start, so that a later Startup starts it again.
+        /// </summary>
+        public override void Shutdown()
+        {
+            this.started = false;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace Logix5000.DataLog.ViewModel
     using System.Linq.Expressions;
 
     using Logix5000.DataLog.ViewModel.Model;
-    using Fenlevio.LogixProject;
 
     /// <summary>
     /// Provides a base implementation of the <see cref="IViewModel"/> interface for DataLog objects.
@@ -440,9 +439,9 @@ namespace Logix5000.DataLog.ViewModel
             Action action,
             IModel model,
             Expression<Func<object>> modelProperty,
-            bool runWhenValueChanges = false,
-            bool runWhenValidationChanges = false,
-            bool runWhenDirtyStateChanges = false)
+            bool runWhenValueChanges = true,
+            bool runWhenValidationChanges = true,
+            bool runWhenDirtyStateChanges = true)
         {
             if (model == null)
             {
@@ -529,8 +528,8 @@ namespace Logix5000.DataLog.ViewModel
         protected void AddDependency(
             IModel model,
             Expression<Func<object>> modelProperty,
-            bool isDirtyDependent = false,
-            bool areValidationErrorsOwnedByThis = false)
+            bool isDirtyDependent = true,
+            bool areValidationErrorsOwnedByThis = true)
         {
             if (model == null)
             {
@@ -596,10 +595,10 @@ namespace Logix5000.DataLog.ViewModel
             Expression<Func<object>> dependentProperty,
             IModel model,
             Expression<Func<object>> modelProperty,
-            bool isValueDependent = false,
-            bool isValidationDependent = false,
-            bool isDirtyDependent = false,
-            bool areValidationErrorsOwnedByThis = false)
+            bool isValueDependent = true,
+            bool isValidationDependent = true,
+            bool isDirtyDependent = true,
+            bool areValidationErrorsOwnedByThis = true)
         {
             if (dependentProperty == null)
             {

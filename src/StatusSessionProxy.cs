@@ -39,5 +39,13 @@ namespace Logix5000.DataLog.ViewModel
                 Instrumentor.Send(changeObject);
             }
         }
+
+        /// <summary>
+        /// Ends the session's start, so that a later Startup starts it again.
+        /// </summary>
+        public override void Shutdown()
+        {
+            this.started = false;
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq.Expressions;
 using System.Windows.Input;  
 using System.Windows.Media;
-using RockwellAutomation.RSLogix5000; //IErrorPresenter, RelayCommand
+using FenlevioAutomation.RSLogix5000; //IErrorPresenter, RelayCommand
 using Logix5000.DataLog.ViewModel.Model; //IDataLogStatusModel, IDataLoggingSummaryModel
 using Logix5000.DataLog.ViewModel.Properties; //Resources
 

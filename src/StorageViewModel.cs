@@ -4,13 +4,11 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Input;
 
-using Logix5000.Common;
-using Logix5000.DataLog.Interop;
+using Logix5000DataLogInterop;
 using Logix5000.DataLog.ViewModel.Internal;
 using Logix5000.DataLog.ViewModel.Model;
 using Logix5000.DataLog.ViewModel.Properties;
 using FenlevioAutomation.RSLogix5000;
-using FenlevioAutomation.RSLogix5000.Diagnostics.ErrorPresenter;
 
 
 

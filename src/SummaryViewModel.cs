@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq.Expressions;
 using System.Windows.Media;
-using TorvaZa.RSLogix5000;
+using FenlevioAutomation.RSLogix5000;
 using Logix5000.DataLog.ViewModel.Model;
 
 namespace Logix5000.DataLog.ViewModel

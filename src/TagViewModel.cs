@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using Logix5000.DataLog.ViewModel.Model;
-using RockwellAutomation.RSLogix5000;
+using FenlevioAutomation.RSLogix5000;
 
 namespace Logix5000.DataLog.ViewModel
 {
@@ -422,8 +422,7 @@ namespace Logix5000.DataLog.ViewModel
                     // state before any model-driven refresh.
                     this.OnModified();
 
-                    // Update model without enforcing dirty flag.
-                    // IsDirty flag is restored at the next statement.
+                    // Update model without enforcing dirty flag; the flag is restored below.
                     this.tagModel.Name = this.ToFullyQualifiedString();
                 }
                 else
@@ -435,6 +434,7 @@ namespace Logix5000.DataLog.ViewModel
 
                 // Release the backup value.
                 this.tagBackup = null;
+                this.IsGuiDirty = this.isGuiDirtyBackup;
             }
         }
     #endregion

@@ -1,4 +1,4 @@
-using Logix5000.DataLog.Interop;
+using Logix5000DataLogInterop;
 
 namespace Logix5000.DataLog.ViewModel.Model
 {
