@@ -481,10 +481,13 @@ namespace Logix5000DataLogInterop
             }
 
             this.AddValues(this.localeUid, "DescriptionLocale", new Dictionary<string, object> { { "Text", log.Log["Description"] } });
+            int preSamples = log.Samples((int)log.Trigger["PreSamplesUnitQuantity"], (int)log.Trigger["PreSamplesUnit"]);
+            int postSamples = log.Samples((int)log.Trigger["PostSamplesUnitQuantity"], (int)log.Trigger["PostSamplesUnit"]);
             this.AddValues(this.triggerUid, "DataLogTrigger", log.Trigger.Concat(new Dictionary<string, object>
             {
-                { "PreSamplesTotalSamples", log.Samples((int)log.Trigger["PreSamplesUnitQuantity"], (int)log.Trigger["PreSamplesUnit"]) },
-                { "PostSamplesTotalSamples", log.Samples((int)log.Trigger["PostSamplesUnitQuantity"], (int)log.Trigger["PostSamplesUnit"]) }
+                { "PreSamplesTotalSamples", preSamples }, { "PreSamplesDuration", preSamples * (int)log.Log["SamplePeriod"] },
+                { "PostSamplesTotalSamples", postSamples }, { "PostSamplesDuration", postSamples * (int)log.Log["SamplePeriod"] },
+                { "PreSamplesCoarseUnit", log.Log["SamplePeriodUnit"] }, { "PostSamplesCoarseUnit", log.Log["SamplePeriodUnit"] }
             }));
             this.AddDirty(this.triggerUid, "DataLogTrigger", log.Trigger, this.saved.Trigger);
             this.AddValidation(this.triggerUid, "DataLogTrigger", TriggerValidatable, this.TriggerErrors());
