@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Threading;
 using FenlevioAutomation.RSLogix5000;
 using Logix5000.DataLog.ViewModel;
@@ -33,7 +34,7 @@ internal sealed class SyncParameters : ISyncEroaCommandParams
 /// <summary>A configuration dialog joined as the host joins it, over a session on the stand-in host.</summary>
 internal sealed class ConfigDialog : IDisposable
 {
-    public readonly QueueSynchronizationContext Dispatcher = QueueSynchronizationContext.Install();
+    public readonly QueueSynchronizationContext Dispatcher = ConfigDialog.CurrentDispatcher();
     public readonly Presenter Presenter = new Presenter();
     public readonly ConfigSessionProxy Session;
     public readonly DataLogModelProxy DataLog;
@@ -59,6 +60,12 @@ internal sealed class ConfigDialog : IDisposable
 
         this.Session.Startup(logName, create);
         this.Pump();
+    }
+
+    /// <summary>The dispatcher of this thread, installed on first use.</summary>
+    public static QueueSynchronizationContext CurrentDispatcher()
+    {
+        return SynchronizationContext.Current as QueueSynchronizationContext ?? QueueSynchronizationContext.Install();
     }
 
     public static StandInController NewController()
@@ -126,7 +133,7 @@ internal sealed class ConfigDialog : IDisposable
 /// <summary>A status session with the summary model, as the summary page joins it.</summary>
 internal sealed class StatusDialog : IDisposable
 {
-    public readonly QueueSynchronizationContext Dispatcher = QueueSynchronizationContext.Install();
+    public readonly QueueSynchronizationContext Dispatcher = ConfigDialog.CurrentDispatcher();
     public readonly Presenter Presenter = new Presenter();
     public readonly StatusSessionProxy Session;
     public readonly DataLoggingSummaryModelProxy Summary;
