@@ -37,10 +37,10 @@ namespace Logix5000DataLogInterop
         public bool IsOnline { get; set; }
 
         /// <summary>Bytes of storage the controller has for all data logs.</summary>
-        public int StorageCapacity { get; private set; }
+        public int StorageCapacity { get; set; }
 
         /// <summary>Bytes a second the controller can collect for all data logs.</summary>
-        public int RateLimit { get; private set; }
+        public int RateLimit { get; set; }
 
         public string PackageUuid { get; private set; }
 
