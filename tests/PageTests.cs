@@ -162,4 +162,37 @@ public class PageTests
             Assert.False(row.IsDirty);
         }
     }
+
+    [Fact]
+    public void AddRowHandsItsTextToTheTagsPageWhenTheEditEnds()
+    {
+        var controller = ConfigDialog.NewController();
+        ConfigDialog.CreateLog(controller, "A");
+        using (var dialog = new ConfigDialog(controller, "A", false))
+        using (var page = dialog.NewTagsPage())
+        {
+            var row = new AddTagModel();
+            int canceled = 0;
+            row.EditCanceled += (s, e) => canceled++;
+            row.EditCommitted += (s, e) =>
+            {
+                page.TagToAdd = row.IdentityString;
+                page.AddTag.Execute(new AddTagCommandParameter());
+            };
+            row.BeginEdit();
+            row.IdentityString = "Level";
+            row.CancelEdit();
+            Assert.Equal(string.Empty, row.IdentityString);
+            Assert.Equal(1, canceled);
+
+            row.BeginEdit();
+            row.IdentityString = "Speed";
+            row.EndEdit();
+            row.CancelEdit();
+            dialog.Pump();
+            Assert.Equal("Speed", row.IdentityString);
+            Assert.Equal(1, canceled);
+            Assert.Equal("::Ctl.Speed", page.Tags.Single().ToFullyQualifiedString());
+        }
+    }
 }
