@@ -33,8 +33,8 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         public override void Startup()
         {
-            // Only the first Startup call sends a change object; later calls of either overload do
-            // nothing.
+            // Only the first Startup call after construction or Shutdown sends a change object; later
+            // calls of either overload do nothing.
             if (!this.started)
             {
                 this.started = true;

@@ -24,7 +24,7 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         public override void Startup()
         {
-            // Startup runs its work only once per instance; later calls do nothing.
+            // Startup runs its work only once until Shutdown; later calls do nothing.
             if (!this.started)
             {
                 // The flag is set before sending, so a failed send is not retried on the next

@@ -308,7 +308,7 @@ namespace Logix5000DataLogInterop
         public int Save(out string errorText)
         {
             errorText = string.Empty;
-            var error = this.LogErrors().Concat(this.TriggerErrors()).Concat(this.StorageErrors())
+            var error = this.LogErrors().Concat(this.StorageErrors())
                 .Concat(this.tagRows.Select(this.TagError)).FirstOrDefault(e => e != null && e.Level == 2);
             if (error != null)
             {
@@ -490,7 +490,7 @@ namespace Logix5000DataLogInterop
                 { "PreSamplesCoarseUnit", log.Log["SamplePeriodUnit"] }, { "PostSamplesCoarseUnit", log.Log["SamplePeriodUnit"] }
             }));
             this.AddDirty(this.triggerUid, "DataLogTrigger", log.Trigger, this.saved.Trigger);
-            this.AddValidation(this.triggerUid, "DataLogTrigger", TriggerValidatable, this.TriggerErrors());
+            this.AddValidation(this.triggerUid, "DataLogTrigger", TriggerValidatable, Enumerable.Empty<Validation>());
             this.AddValues(this.storageUid, "DataLogStorage", log.Storage.Concat(new Dictionary<string, object>
             {
                 { "CaptureSizeInSamples", log.CaptureSizeInSamples() }, { "ReservedStorage", log.ReservedStorage(this.controller) },
@@ -635,11 +635,6 @@ namespace Logix5000DataLogInterop
             {
                 yield return new Validation("SamplePeriod", 2, PeriodInvalid, "The sample period must be greater than 0.;Enter a longer sample period.");
             }
-        }
-
-        private IEnumerable<Validation> TriggerErrors()
-        {
-            return Enumerable.Empty<Validation>();
         }
 
         /// <summary>The controller's limits, less what the other committed logs take.</summary>
