@@ -8,7 +8,8 @@ public class SettingsAndServicesTests
     [Fact]
     public void RegistryKeepsOpenConfigurationOnCreateAndHasDefaults()
     {
-        var registry = new DataLogRegistry(@"Software\DataLogViewModelTests\" + Guid.NewGuid().ToString("N"));
+        string key = @"Software\DataLogViewModelTests\" + Guid.NewGuid().ToString("N");
+        var registry = new DataLogRegistry(key);
         Assert.True(registry.ReadOpenConfigOnCreate());
         Assert.True(registry.ReadEnableTranslationViewer());
         Assert.False(registry.ReadUseMockDatabase());
@@ -18,6 +19,7 @@ public class SettingsAndServicesTests
         Assert.False(registry.ReadUseMockDatabase());
         registry.WriteOpenConfigOnCreate(true);
         Assert.True(registry.ReadOpenConfigOnCreate());
+        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(key);
     }
 
     [Fact]
