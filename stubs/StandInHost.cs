@@ -245,7 +245,11 @@ namespace Logix5000DataLogInterop
 
                     break;
                 case ChangeType.Create:
-                    this.Publish(() => this.AddTagRow(Text(co), null, ChangeType.COMPLETE));
+                    this.Publish(() =>
+                    {
+                        this.AddTagRow(Text(co), null);
+                        this.AddConfig();
+                    });
                     break;
                 case ChangeType.Delete:
                     this.Publish(() => this.RemoveTagRow(co.UID));
@@ -407,7 +411,7 @@ namespace Logix5000DataLogInterop
                 this.pending.Add(Entry(ChangeType.Create, this.logUid, "DataLog", "Name", this.working.Name));
                 foreach (string tagName in this.working.TagNames)
                 {
-                    this.AddTagRow(tagName, tagName, ChangeType.COMPLETE);
+                    this.AddTagRow(tagName, tagName);
                 }
 
                 this.pending.Add(Entry(ChangeType.Create, this.localeUid, "DescriptionLocale", "Language", "en-US"));
@@ -457,8 +461,9 @@ namespace Logix5000DataLogInterop
         private void AddConfig()
         {
             HostLog log = this.working;
-            bool committed = this.committedName != null && this.controller.FindLog(this.committedName) != null;
-            HostLog live = committed ? this.controller.FindLog(this.committedName) : log;
+            HostLog live = this.committedName == null ? null : this.controller.FindLog(this.committedName);
+            bool committed = live != null;
+            live = live ?? log;
             bool online = this.controller.IsOnline;
             this.AddValues(this.logUid, "DataLog", log.Log.Concat(new Dictionary<string, object>
             {
@@ -477,7 +482,7 @@ namespace Logix5000DataLogInterop
             this.AddValidation(this.logUid, "DataLog", LogValidatable, this.LogErrors());
             foreach (TagRow row in this.tagRows)
             {
-                this.AddTagValues(row, ChangeType.Update);
+                this.AddTagValues(row);
             }
 
             this.AddValues(this.localeUid, "DescriptionLocale", new Dictionary<string, object> { { "Text", log.Log["Description"] } });
@@ -551,7 +556,8 @@ namespace Logix5000DataLogInterop
             }
         }
 
-        private void AddTagRow(string name, string savedName, ChangeType type)
+        /// <summary>Adds a tag row and its creation entry; AddConfig, later in the same set, sends its values.</summary>
+        private void AddTagRow(string name, string savedName)
         {
             var row = new TagRow { Uid = ++this.lastUid, Name = name, SavedName = savedName };
             this.tagRows.Add(row);
@@ -560,15 +566,10 @@ namespace Logix5000DataLogInterop
                 this.working.TagNames.Add(name);
             }
 
-            this.pending.Add(Entry(type, row.Uid, "DataLogTag", "Name", name));
-            this.AddTagValues(row, ChangeType.Update);
-            if (savedName == null)
-            {
-                this.AddConfig();
-            }
+            this.pending.Add(Entry(ChangeType.COMPLETE, row.Uid, "DataLogTag", "Name", name));
         }
 
-        private void AddTagValues(TagRow row, ChangeType type)
+        private void AddTagValues(TagRow row)
         {
             HostTag tag;
             this.controller.Tags.TryGetValue(row.Name, out tag);
@@ -577,7 +578,7 @@ namespace Logix5000DataLogInterop
                 { "Name", row.Name }, { "DataType", tag == null ? string.Empty : tag.DataType },
                 { "Size", tag == null ? 0 : tag.Size }, { "Description", tag == null ? string.Empty : tag.Description }
             });
-            this.pending.Add(Entry(type, row.Uid, "DataLogTagDirtyState", "IsNameDirty", row.Name != row.SavedName));
+            this.pending.Add(Entry(ChangeType.Update, row.Uid, "DataLogTagDirtyState", "IsNameDirty", row.Name != row.SavedName));
             this.AddValidation(row.Uid, "DataLogTag", new[] { "Name" }, new[] { this.TagError(row) }.Where(e => e != null));
         }
 
