@@ -56,8 +56,16 @@ public class PageTests
             Assert.True(page.IsPresamplingEnabled && page.IsPostsamplingEnabled && page.IsMaxCapturesCountConfigurable);
             Assert.DoesNotContain(TriggerType.None, page.StartTriggerTypes.Select(p => p.Item1));
             Assert.Contains("StartTriggerTypes", changed);
-            Assert.NotEqual(string.Empty, page.PresamplingText);
-            Assert.NotEqual(string.Empty, page.PostsamplingText);
+            Assert.EndsWith("10 samples over 10 seconds are collected before the trigger.", page.PresamplingText);
+            Assert.EndsWith("5 samples over 5 seconds are collected after the trigger.", page.PostsamplingText);
+            page.Period = 50;
+            page.PeriodUnit = PeriodUnit.Milliseconds;
+            page.PresamplingQuantity = 20;
+            page.PostsamplingQuantity = 2;
+            page.PostsamplingUnit = PeriodUnit.Seconds;
+            dialog.Pump();
+            Assert.EndsWith("20 samples over 1000 milliseconds are collected before the trigger.", page.PresamplingText);
+            Assert.EndsWith("40 samples over 2000 milliseconds are collected after the trigger.", page.PostsamplingText);
             Assert.Equal("* Collection", page.DisplayName);
 
             dialog.DataLog.DataCollectionType = DataCollectionType.Periodic;
