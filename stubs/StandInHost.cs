@@ -13,6 +13,7 @@ namespace Logix5000DataLogInterop
     {
         private static readonly Dictionary<IntPtr, StandInController> Controllers = new Dictionary<IntPtr, StandInController>();
         private static int lastHandle;
+        private bool isOnline;
 
         public StandInController(string name, int storageCapacity, int rateLimit)
         {
@@ -23,6 +24,7 @@ namespace Logix5000DataLogInterop
             this.DatabaseUuid = Guid.NewGuid().ToString("D");
             this.Tags = new Dictionary<string, HostTag>(StringComparer.OrdinalIgnoreCase);
             this.Logs = new List<HostLog>();
+            this.Interops = new List<ViewChangeManagerInterop>();
             lock (Controllers)
             {
                 this.Handle = new IntPtr(++lastHandle);
@@ -34,7 +36,23 @@ namespace Logix5000DataLogInterop
 
         public string Name { get; private set; }
 
-        public bool IsOnline { get; set; }
+        /// <summary>Whether the controller is online; a change reaches every open session.</summary>
+        public bool IsOnline
+        {
+            get
+            {
+                return this.isOnline;
+            }
+
+            set
+            {
+                if (value != this.isOnline)
+                {
+                    this.isOnline = value;
+                    this.Interops.ToList().ForEach(i => i.Republish());
+                }
+            }
+        }
 
         /// <summary>Bytes of storage the controller has for all data logs.</summary>
         public int StorageCapacity { get; set; }
@@ -49,6 +67,9 @@ namespace Logix5000DataLogInterop
         internal Dictionary<string, HostTag> Tags { get; private set; }
 
         internal List<HostLog> Logs { get; private set; }
+
+        /// <summary>The sessions open on this controller, each told when another one changes it.</summary>
+        internal List<ViewChangeManagerInterop> Interops { get; private set; }
 
         /// <summary>Adds a tag: "Name" is controller scoped, "\Program.Name" program scoped.</summary>
         public void AddTag(string name, string dataType, int size, string description)
@@ -96,8 +117,8 @@ namespace Logix5000DataLogInterop
 
         public Dictionary<string, object> Trigger = new Dictionary<string, object>
         {
-            { "StartTriggerCondition", 0 }, { "StartTriggerExpression", string.Empty },
-            { "StopTriggerCondition", 0 }, { "StopTriggerExpression", string.Empty },
+            { "StartTriggerCondition", 3 }, { "StartTriggerExpression", string.Empty },
+            { "StopTriggerCondition", 3 }, { "StopTriggerExpression", string.Empty },
             { "PreSamplesUnitQuantity", 0 }, { "PreSamplesUnit", 1 },
             { "PostSamplesUnitQuantity", 0 }, { "PostSamplesUnit", 1 }
         };
@@ -223,6 +244,7 @@ namespace Logix5000DataLogInterop
         {
             this.controller = StandInController.FromHandle(controller);
             this.isConfigSession = isConfigSession;
+            this.controller.Interops.Add(this);
         }
 
         public event EventHandler<ModelChangedEventArgs> ModelChanged;
@@ -306,6 +328,7 @@ namespace Logix5000DataLogInterop
             }
 
             this.Publish(this.isConfigSession ? (Action)this.AddConfig : this.AddStatus);
+            this.RepublishOthers();
             return 0;
         }
 
@@ -334,12 +357,23 @@ namespace Logix5000DataLogInterop
             this.saved = this.working.Clone();
             this.tagRows.ForEach(r => r.SavedName = r.Name);
             this.Publish(this.AddConfig);
+            this.RepublishOthers();
             return 0;
         }
 
         public void Dispose()
         {
             this.ModelChanged = null;
+            this.controller.Interops.Remove(this);
+        }
+
+        /// <summary>Sends this session's full set again, once it is started.</summary>
+        internal void Republish()
+        {
+            if (this.isConfigSession ? this.working != null : this.summaryUid != 0)
+            {
+                this.Publish(this.isConfigSession ? (Action)this.AddConfig : this.AddStatus);
+            }
         }
 
         private static int Refuse(int code, string text, out string errorText)
@@ -436,6 +470,12 @@ namespace Logix5000DataLogInterop
             {
                 handler(this, new ModelChangedEventArgs(this.pending[0]));
             }
+        }
+
+        /// <summary>Has every other open session of the controller send its full set again.</summary>
+        private void RepublishOthers()
+        {
+            this.controller.Interops.Where(i => i != this).ToList().ForEach(i => i.Republish());
         }
 
         private void AddValues(uint uid, string type, IEnumerable<KeyValuePair<string, object>> values)
@@ -538,6 +578,12 @@ namespace Logix5000DataLogInterop
                 reserved > capacity ? new Validation("AvailableStorage", 2, StorageExceeded, "The data logs reserve more storage than the controller has.;Reduce the capture size or count.") : null,
                 rate > limit ? new Validation("AvailableRate", 2, RateExceeded, "The data logs collect faster than the controller can.;Lengthen a sample period or remove tags.") : null
             }.Where(e => e != null));
+            foreach (string gone in this.statusUids.Keys.Where(n => this.controller.FindLog(n) == null).ToList())
+            {
+                this.pending.Add(new ChangeObj(ChangeType.Delete, this.statusUids[gone], "DataLogStatus", string.Empty, string.Empty));
+                this.statusUids.Remove(gone);
+            }
+
             foreach (HostLog log in this.controller.Logs)
             {
                 uint uid;

@@ -49,6 +49,7 @@ public class PageTests
             Assert.Equal(TriggerType.None, page.StartTriggerTypes.Single().Item1);
 
             dialog.DataLog.DataCollectionType = DataCollectionType.SingleShot;
+            page.StartTriggerType = TriggerType.BooleanExpression;
             page.PresamplingQuantity = 10;
             page.PostsamplingQuantity = 5;
             dialog.Pump();

@@ -74,6 +74,28 @@ public class StatusAndSummaryTests
             summary.SelectedLogSummary.OpenConfiguration.Execute(null);
             Assert.Equal("B", requests.Single().Name);
             Assert.Equal(DataLogNavigationRequestType.Properties, requests.Single().RequestType);
+
+            controller.StorageCapacity = 100000;
+            ConfigDialog.CreateLog(controller, "C", "Level");
+            using (var rename = new ConfigDialog(controller, "B", false))
+            {
+                rename.DataLog.Name = "B2";
+                rename.Commit();
+            }
+
+            using (var other = new StatusDialog(controller))
+            using (var otherSummary = new SummaryViewModel(other.Summary, other.Presenter))
+            {
+                otherSummary.LogSummaries.Single(s => s.Name == "A").Enable.Execute(null);
+            }
+
+            controller.IsOnline = false;
+            status.Dispatcher.RunPending();
+            Assert.Equal(3, summary.ConfiguredLogCount);
+            Assert.Equal(new[] { "A", "C", "B2" }, summary.LogSummaries.Select(s => s.Name));
+            Assert.Equal(1, summary.EnabledLogCount);
+            Assert.True(summary.LogSummaries[0].IsEnabled);
+            Assert.False(summary.IsOnline);
         }
     }
 
@@ -89,8 +111,6 @@ public class StatusAndSummaryTests
         {
             Assert.False(summary.IsValidEstimate);
             controller.IsOnline = true;
-            status.Session.Shutdown();
-            status.Session.Startup();
             status.Dispatcher.RunPending();
             Assert.True(summary.IsOnline);
             Assert.True(summary.IsValidEstimate);
