@@ -327,7 +327,7 @@ namespace Logix5000DataLogInterop
                     break;
             }
 
-            this.Publish(this.isConfigSession ? (Action)this.AddConfig : this.AddStatus);
+            this.Republish();
             this.RepublishOthers();
             return 0;
         }
