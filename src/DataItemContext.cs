@@ -46,10 +46,22 @@ namespace Logix5000.DataLog.ViewModel
          // alive. Every read through ProjectProxy can therefore return null once the project has
          // been collected.
          _weakProjectProxy = new WeakReference(projectProxy);
-         // The subscription is never removed. The project's event list keeps a strong reference to
-         // this context for as long as the project itself lives.
-         projectProxy.PropertyChanged +=
-            new System.ComponentModel.PropertyChangedEventHandler(HandleProjectPropertyChanged);
+         // The project holds only a forwarder that reaches this context through a weak reference,
+         // so a context that is no longer used can be collected while the project lives. The
+         // forwarder removes itself at the first project change after that.
+         var weakContext = new WeakReference(this);
+         System.ComponentModel.PropertyChangedEventHandler forwarder = null;
+         forwarder = (sender, e) =>
+         {
+            var context = weakContext.Target as DataItemContext;
+            if (context == null)
+            {
+               projectProxy.PropertyChanged -= forwarder;
+               return;
+            }
+            context.HandleProjectPropertyChanged(sender, e);
+         };
+         projectProxy.PropertyChanged += forwarder;
       }
 
       public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

@@ -58,6 +58,10 @@ public class HelperTests
             context.Scope = "::Ctl\\Prog.";
             Assert.Equal("Scope", changed.Last());
             Assert.Throws<ArgumentNullException>(() => new DataItemContext(project, null));
+            var dropped = Enumerable.Range(0, 8).Select(i => new WeakReference(new DataItemContext(project))).ToList();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Contains(dropped, r => !r.IsAlive);
             project.Dispose();
         }
     }
