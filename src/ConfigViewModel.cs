@@ -17,6 +17,7 @@ namespace Logix5000.DataLog.ViewModel
     public sealed class ConfigViewModel : ViewModelBase, IConfigViewModel
     {
         private ObservableCollection<IConfigPage> pages = new ObservableCollection<IConfigPage>();
+        private ReadOnlyObservableCollection<IConfigPage> pagesReadOnly;
         private IConfigPage selectedPage;
         private ICommittable committer;
         private IErrorPresenter errorPresenter;
@@ -63,8 +64,9 @@ namespace Logix5000.DataLog.ViewModel
 
         public ReadOnlyObservableCollection<IConfigPage> Pages
         {
-            // Each read creates a new read-only wrapper over the same live collection.
-            get { return new ReadOnlyObservableCollection<IConfigPage>(this.pages); }
+            // The first read creates the read-only wrapper over the live collection; later reads
+            // reuse it.
+            get { return this.pagesReadOnly ?? (this.pagesReadOnly = new ReadOnlyObservableCollection<IConfigPage>(this.pages)); }
         }
 
         public IConfigPage SelectedPage

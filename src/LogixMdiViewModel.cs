@@ -447,7 +447,7 @@ namespace Logix5000.DataLog.ViewModel
             message = string.Format(CultureInfo.CurrentCulture, "{0}\n{1}\n\n{2}",
                                     generalErrorMessage, error.ErrorMessage, error.HelpMessage);
          }
-         _errorPresenter.ReportError(message, MessageStyle.Information, error.HelpTopic);
+         _errorPresenter.ReportError(message, MessageStyle.Error, error.HelpTopic);
       }
 
       private void AddDependencies()

@@ -97,14 +97,13 @@ namespace Logix5000.DataLog.ViewModel
                 return;
             }
 
-            ((INotifyCollectionChanged)this.source).CollectionChanged += this.HandleCollectionChanged;
-
             // Synchronize initially by calling HandleReset internally. This essentially
             // triggers synchronization by recreating the destination collection.
             this.HandleReset();
 
-            // Set only after the initial rebuild, so an exception during the rebuild leaves the
-            // handler attached while this stays false.
+            // Attached and set only after the initial rebuild, so an exception during the rebuild
+            // leaves no handler attached and a later start can try again.
+            ((INotifyCollectionChanged)this.source).CollectionChanged += this.HandleCollectionChanged;
             this.isSynchronizing = true;
         }
 

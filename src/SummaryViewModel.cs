@@ -18,6 +18,7 @@ namespace Logix5000.DataLog.ViewModel
 
         private OneWayCollectionSynchronizer<IDataLogStatusModel, IStatusViewModel> logSummariesSynchronizer;
         private ObservableCollection<IStatusViewModel> logSummaries = new ObservableCollection<IStatusViewModel>();
+        private ReadOnlyObservableCollection<IStatusViewModel> logSummariesReadOnly;
         private IStatusViewModel selectedSummary;
         private IDataLoggingSummaryModel summaryModel;
         private IErrorPresenter errorPresenter;
@@ -425,9 +426,14 @@ namespace Logix5000.DataLog.ViewModel
         {
             get
             {
-                // A new wrapper is made on each read. Callers see live changes but cannot change
-                // the collection.
-                return new ReadOnlyObservableCollection<IStatusViewModel>(this.logSummaries);
+                // One wrapper is made and reused. Callers see live changes but cannot change the
+                // collection.
+                if (this.logSummariesReadOnly == null)
+                {
+                    this.logSummariesReadOnly = new ReadOnlyObservableCollection<IStatusViewModel>(this.logSummaries);
+                }
+
+                return this.logSummariesReadOnly;
             }
         }
 

@@ -20,6 +20,7 @@ namespace Logix5000.DataLog.ViewModel
         /// read-only wrapper through Tags.
         /// </summary>
         private readonly ObservableCollection<ITagViewModel> tags = new ObservableCollection<ITagViewModel>();
+        private ReadOnlyObservableCollection<ITagViewModel> tagsReadOnly;
         private ITagViewModel selectedTag;
         private string tagToAdd;
         private IDataLogModel dataLogModel;
@@ -140,10 +141,9 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         public ReadOnlyObservableCollection<ITagViewModel> Tags
         {
-            // Each read returns a new wrapper around the same collection, so two reads are not
-            // reference-equal. Change notifications still come from the underlying tags
-            // collection.
-            get { return new ReadOnlyObservableCollection<ITagViewModel>(this.tags); }
+            // Every read returns the same wrapper around the tags collection, made at the first
+            // read. Change notifications still come from the underlying tags collection.
+            get { return this.tagsReadOnly ?? (this.tagsReadOnly = new ReadOnlyObservableCollection<ITagViewModel>(this.tags)); }
         }
 
         /// <summary>
@@ -605,7 +605,7 @@ namespace Logix5000.DataLog.ViewModel
                 false,
                 true);
             // Tags is tied to the model's Tags, so a change to that collection re-raises Tags and
-            // a bound view receives a new read-only wrapper.
+            // a bound view reads the read-only wrapper again.
             this.AddPropertyDependency(
                 () => this.Tags,
                 this.dataLogModel,

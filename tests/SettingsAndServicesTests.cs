@@ -26,7 +26,7 @@ public class SettingsAndServicesTests
     public void HelpTopicComesFromTheErrorCode()
     {
         Assert.Equal("82296", DataLogServices.GetHelpTopicIdFromHresult(unchecked((int)0x8004200A)));
-        Assert.Equal("78448", DataLogServices.GetHelpTopicIdFromHresult(0x00043692u));
+        Assert.Equal("78448", DataLogServices.GetHelpTopicIdFromHresult(0x80043692u));
         Assert.Equal(string.Empty, DataLogServices.GetHelpTopicIdFromHresult(-1));
     }
 

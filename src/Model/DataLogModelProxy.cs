@@ -119,11 +119,21 @@ namespace Logix5000.DataLog.ViewModel.Model
         /// Collection of tags used in this log, <see cref="Tags" />.
         /// </summary>
         private ObservableCollection<IDataLogTagModel> tags = new ObservableCollection<IDataLogTagModel>();
+
+        /// <summary>
+        /// The read-only view of <see cref="tags" /> that <see cref="Tags" /> returns.
+        /// </summary>
+        private ReadOnlyObservableCollection<IDataLogTagModel> tagsReadOnly;
         
         /// <summary>
         /// Collection of descriptions in all locales, <see cref="DescriptionLocales" />.
         /// </summary>
         private ObservableCollection<IDescriptionLocaleModel> descriptionLocales = new ObservableCollection<IDescriptionLocaleModel>();
+
+        /// <summary>
+        /// The read-only view of <see cref="descriptionLocales" /> that <see cref="DescriptionLocales" /> returns.
+        /// </summary>
+        private ReadOnlyObservableCollection<IDescriptionLocaleModel> descriptionLocalesReadOnly;
         
         #endregion Fields
         
@@ -537,9 +547,14 @@ namespace Logix5000.DataLog.ViewModel.Model
         {
             get
             {
-                // A new read-only wrapper is built on every get; it reflects the live tags, but
-                // two reads never return the same instance.
-                return new ReadOnlyObservableCollection<IDataLogTagModel>(this.tags);
+                // The read-only wrapper is built once and reused; it reflects the live tags. A
+                // wrapper listens to the tags for as long as they live, so one is made per proxy.
+                if (this.tagsReadOnly == null)
+                {
+                    this.tagsReadOnly = new ReadOnlyObservableCollection<IDataLogTagModel>(this.tags);
+                }
+
+                return this.tagsReadOnly;
             }
         }
         
@@ -551,9 +566,14 @@ namespace Logix5000.DataLog.ViewModel.Model
         {
             get
             {
-                // As with the tags, every get wraps the live locale list in a new read-only
-                // instance.
-                return new ReadOnlyObservableCollection<IDescriptionLocaleModel>(this.descriptionLocales);
+                // As with the tags, one read-only wrapper of the live locale list is built and
+                // reused.
+                if (this.descriptionLocalesReadOnly == null)
+                {
+                    this.descriptionLocalesReadOnly = new ReadOnlyObservableCollection<IDescriptionLocaleModel>(this.descriptionLocales);
+                }
+
+                return this.descriptionLocalesReadOnly;
             }
         }
         #endregion Properties
