@@ -134,7 +134,7 @@ namespace Logix5000.DataLog.ViewModel
         {
             // This is a fixed limit exposed for the view to bind to. The Name setter passes any
             // value straight to the model and does not check its length.
-            get { return 40; }
+            get { return DataLogServices.MaxNameLength; }
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Logix5000.DataLog.ViewModel
         {
             // This is a fixed limit for the view. The Description setter does not check the
             // length.
-            get { return 512; }
+            get { return DataLogServices.MaxDescriptionLength; }
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace Logix5000.DataLog.ViewModel
         {
             // Limits for the view to apply while the user types; nothing in this class enforces
             // them on the model.
-            get { return 40; }
+            get { return DataLogServices.MaxNameLength; }
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         public int MaxDescriptionLength
         {
-            get { return 512; }
+            get { return DataLogServices.MaxDescriptionLength; }
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Logix5000.DataLog.ViewModel
                 // call.
                 this.started = true;
                 var changeObject = new Logix5000DataLogInterop.ChangeObj(
-                    2, 
+                    (int)Logix5000DataLogInterop.ChangeType.ctNew, 
                     0, 
                     Model.DataLoggingSummaryModelProxy.ModelTypeName, 
                     string.Empty, 
