@@ -660,7 +660,7 @@ namespace Logix5000.DataLog.ViewModel {
                 // The resource string gets three arguments: the sample count, the duration
                 // quantity and the unit label. For example, 10 samples over 5 seconds fill those
                 // three places.
-                this.PresamplingText = string.Format(CultureInfo.InvariantCulture, Logix5000.DataLog.ViewModel.Properties.Resources.Infotip_PreSampling, this.triggersModel.PresamplingSamples, this.triggersModel.PresamplingDurationQuantity, presamplingUnits ?? string.Empty);
+                this.PresamplingText = string.Format(CultureInfo.InvariantCulture, Properties.Resources.Infotip_PreSampling, this.triggersModel.PresamplingSamples, this.triggersModel.PresamplingDurationQuantity, presamplingUnits ?? string.Empty);
             }
             else {
                 this.PresamplingText = string.Empty;
@@ -706,7 +706,7 @@ namespace Logix5000.DataLog.ViewModel {
             if (0 != this.triggersModel.PostsamplingQuantity && postSampleError.IsClear && postSampleDurationError.IsClear) {
                 // This summary is formatted with CurrentCulture, while the presampling summary
                 // uses InvariantCulture, so numbers in the two texts can be formatted differently.
-                this.PostsamplingText = string.Format(CultureInfo.CurrentCulture, Logix5000.DataLog.ViewModel.Properties.Resources.Infotip_PostSampling, this.triggersModel.PostsamplingSamples, this.triggersModel.PostsamplingDurationQuantity, postsamplingUnits ?? string.Empty);
+                this.PostsamplingText = string.Format(CultureInfo.CurrentCulture, Properties.Resources.Infotip_PostSampling, this.triggersModel.PostsamplingSamples, this.triggersModel.PostsamplingDurationQuantity, postsamplingUnits ?? string.Empty);
             }
             else {
                 this.PostsamplingText = string.Empty;

@@ -168,8 +168,7 @@ namespace Logix5000.DataLog.ViewModel
       {
          get
          {
-            var proxy = _weakProjectProxy.Target as IProjectModel;
-            return proxy;
+            return _weakProjectProxy.Target as IProjectModel;
          }
       }
 

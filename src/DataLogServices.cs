@@ -157,8 +157,7 @@ namespace Logix5000.DataLog.ViewModel
         /// </summary>
         public static string GetHelpTopicIdFromHresult(int hresult)
         {
-            var uHresult = (uint) hresult;
-            return GetHelpTopicIdFromHresult(uHresult);
+            return GetHelpTopicIdFromHresult((uint)hresult);
         }
 
         /// <summary>

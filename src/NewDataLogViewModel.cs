@@ -210,7 +210,7 @@ namespace Logix5000.DataLog.ViewModel
         /// <value>A display-appropriate name for this view model.</value>
         public string DisplayName
         {
-            get { return global::Logix5000.DataLog.ViewModel.Properties.Resources.NewDataLog_Title; }
+            get { return Properties.Resources.NewDataLog_Title; }
         }
 
         /// <summary>

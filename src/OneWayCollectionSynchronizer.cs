@@ -137,24 +137,22 @@ namespace Logix5000.DataLog.ViewModel
                 throw new ArgumentNullException("args");
             }
 
-            // The cast is redundant; args already has this type.
-            var actualArgs = (NotifyCollectionChangedEventArgs)args;
-            switch (actualArgs.Action)
+            switch (args.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    this.HandleAdd(actualArgs);
+                    this.HandleAdd(args);
                     break;
 
                 case NotifyCollectionChangedAction.Move:
-                    this.HandleMove(actualArgs);
+                    this.HandleMove(args);
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    this.HandleRemove(actualArgs);
+                    this.HandleRemove(args);
                     break;
 
                 case NotifyCollectionChangedAction.Replace:
-                    this.HandleReplace(actualArgs);
+                    this.HandleReplace(args);
                     break;
 
                 case NotifyCollectionChangedAction.Reset:

@@ -496,7 +496,7 @@ namespace Logix5000.DataLog.ViewModel
                 // view model alive or call into it after disposal.
                 logSummary.PropertyChanged -= HandleLogSummaryPropertyChanged;
                 logSummary.NavigationToConfigurationRequested -= HandleNavigationRequest;
-                ((IDisposable)logSummary)?.Dispose();
+                logSummary.Dispose();
             }
 
             base.OnDispose();

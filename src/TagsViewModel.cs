@@ -334,7 +334,7 @@ namespace Logix5000.DataLog.ViewModel
                     // referenced.
                     tag.Modified -= this.HandleTagModified;
                     tag.PropertyChanged -= this.HandleTagPropertyChanged;
-                    (tag as IDisposable)?.Dispose();
+                    tag.Dispose();
                 }
             }
             finally
@@ -560,7 +560,7 @@ namespace Logix5000.DataLog.ViewModel
             // as the minimum severity. With no error, the message becomes an empty string rather
             // than null.
             ErrorInfo errorInfo = 
-                ((IModel)this.dataLogModel).GetErrorInfo(
+                this.dataLogModel.GetErrorInfo(
                     ErrorLevel.NoError, 
                     PropertyHelper.ExpressionToPropertyName(()=>this.dataLogModel.SampleSetSize));
             this.SampleSetSizeErrorMessage = errorInfo != null ? errorInfo.ToErrorHelpString() : string.Empty;
@@ -572,11 +572,11 @@ namespace Logix5000.DataLog.ViewModel
         private void RefreshSampleSetSizeErrorLevel()
         {
             ErrorInfo errorInfo =
-                ((IModel)this.dataLogModel).GetErrorInfo(
+                this.dataLogModel.GetErrorInfo(
                     ErrorLevel.NoError,
                     PropertyHelper.ExpressionToPropertyName(() => this.dataLogModel.SampleSetSize));
-            // The severity is cast to ErrorLevel. With no error, the level is NoError.
-            this.SampleSetSizeErrorLevel = errorInfo != null ? (ErrorLevel)errorInfo.Severity : ErrorLevel.NoError;
+            // With no error, the level is NoError.
+            this.SampleSetSizeErrorLevel = errorInfo != null ? errorInfo.Severity : ErrorLevel.NoError;
         }
 
         /// <summary>

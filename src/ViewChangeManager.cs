@@ -81,13 +81,11 @@ namespace Logix5000.DataLog.ViewModel {
 		#region ICommittableChangePublisher Members
 
 		public int Save(out string errorText) {
-			int result = committableChangePublisher.Save(out errorText);
-			return result;
+			return committableChangePublisher.Save(out errorText);
 		}
 
 		public int ImmediateCommit(ChangeObj co, out string errorText) {
-			int result = committableChangePublisher.ImmediateCommit(co, out errorText);
-			return result;
+			return committableChangePublisher.ImmediateCommit(co, out errorText);
 		}
 
 		#endregion
