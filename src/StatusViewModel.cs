@@ -445,7 +445,7 @@ namespace Logix5000.DataLog.ViewModel
         }
         #endregion
 
-        #region fieldss
+        #region fields
 
         /// <summary>
         /// A brush containing the color and opacity of the swatch used to identify the data logging configuration 

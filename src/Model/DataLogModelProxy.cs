@@ -683,9 +683,9 @@ namespace Logix5000.DataLog.ViewModel.Model
                 tag.Dispose();
             }
 
-            foreach (IDescriptionLocaleModel desciptionLocale in this.descriptionLocales)
+            foreach (IDescriptionLocaleModel descriptionLocale in this.descriptionLocales)
             {
-                desciptionLocale.Dispose();
+                descriptionLocale.Dispose();
             }
 
             base.OnDispose();

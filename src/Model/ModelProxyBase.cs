@@ -329,8 +329,8 @@ namespace Logix5000.DataLog.ViewModel.Model
     
         protected ErrorInfo ImmediateCommitChangeObj(ChangeObj changeObj)
         {
-            string bitBucket;
-            int hresult = EditSession.ImmediateCommit(changeObj, out bitBucket);
+            string errorText;
+            int hresult = EditSession.ImmediateCommit(changeObj, out errorText);
 
             // A non-negative HRESULT means success, and then no error is reported. A failure is
             // turned into an ErrorInfo with an empty property name, using the message returned
@@ -340,7 +340,7 @@ namespace Logix5000.DataLog.ViewModel.Model
                 return null;
             }
 
-            Tuple<string, string> msgPair = DataLogServices.SplitValidationMessage(bitBucket);
+            Tuple<string, string> msgPair = DataLogServices.SplitValidationMessage(errorText);
             return new ErrorInfo(String.Empty, msgPair.Item1, msgPair.Item2, DataLogServices.GetHelpTopicIdFromHresult(hresult), ErrorLevel.Error, instanceId);
         }
 
@@ -629,7 +629,7 @@ namespace Logix5000.DataLog.ViewModel.Model
                                            IEnumerable<string> errorInfoChangedPropertyNames,
                                            IEnumerable<string> dirtyStateChangedPropertyNames)
         {
-            EventHandler<ModelStateChangedEventArgs> local = ModelStateChanged;
+            EventHandler<ModelStateChangedEventArgs> handler = ModelStateChanged;
 
             // Null lists are replaced with a shared empty collection, so handlers never see null.
             ModelStateChangedEventArgs args =
@@ -637,9 +637,9 @@ namespace Logix5000.DataLog.ViewModel.Model
                                                errorInfoChangedPropertyNames ?? EmptyReadOnlyStringCollection,
                                                dirtyStateChangedPropertyNames ?? EmptyReadOnlyStringCollection);
 
-            if (local != null)
+            if (handler != null)
             {
-                local(this, args);
+                handler(this, args);
             }
         }
 
@@ -704,10 +704,10 @@ namespace Logix5000.DataLog.ViewModel.Model
                 OnModelStateChanged(new List<string> { propertyName }, null, null);
             }
 
-            PropertyChangedEventHandler local = PropertyChanged;
-            if (local != null)
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                local(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
